@@ -4,7 +4,6 @@ using System.Text;
 using System.Reflection;
 using System.IO;
 using System.Windows;
-using System.Windows.Interop;
 using System.Windows.Threading;
 using System.ComponentModel;
 using System.Threading;
@@ -306,6 +305,22 @@ namespace BraveLix
         public void RegisterPluginCommand(PluginCommandImpl plugin_command)
         {
             m_PluginCommands.Add(plugin_command);
+        }
+
+        /// <summary>
+        /// Each drawing keeps one context, found again by its path; the first call for a drawing
+        /// creates it.
+        /// </summary>
+        private CommandContext GetContextForDrawing(Document document)
+        {
+            CommandContext context = m_Contexts.Find(document.Name);
+            if (context == null)
+            {
+                context = new CommandContext(this, Dispatcher.CurrentDispatcher);
+                context.DocumentPath = document.Name;
+                m_Contexts.Add(context);
+            }
+            return context;
         }
 
         public CommandContext CurrentContext

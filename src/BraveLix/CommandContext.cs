@@ -127,7 +127,7 @@ namespace BraveLix
         }
     }
 
-    public class CommandContext : IDisposable
+    public partial class CommandContext : IDisposable
     {
         private ProgressBar m_ProgressBar;
 

@@ -15,6 +15,16 @@ namespace BraveLix
             UnSubscribeForEvents();
         }
 
+        private void SubscribeForEvents()
+        {
+            m_Context.Application.OnProjectLoaded += new TToolsCOMLib.OnProjectLoadedEventHandler(Application_OnProjectLoaded);
+        }
+
+        private void UnSubscribeForEvents()
+        {
+            m_Context.Application.OnProjectLoaded -= new TToolsCOMLib.OnProjectLoadedEventHandler(Application_OnProjectLoaded);
+        }
+
         private void Application_OnProjectLoaded(object obj)
         {
             // A project load is reported as command finished with result 0, raised on the

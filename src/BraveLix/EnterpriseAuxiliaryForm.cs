@@ -3,18 +3,14 @@ using System.Windows.Forms;
 
 
 using Autodesk.AutoCAD.ApplicationServices;
-using Autodesk.AutoCAD.Geometry;
 
 using Autodesk.AutoCAD.EditorInput;
 
 using Autodesk.AutoCAD.DatabaseServices;
 
-using Autodesk.AutoCAD.Windows.ToolPalette;
 
 using Autodesk.AutoCAD.Runtime;
-using Autodesk.AutoCAD.Interop.Common;
 using Autodesk.AutoCAD.Interop;
-using Autodesk.AutoCAD.Windows;
 namespace BraveLix
 {
     public partial class EnterpriseAuxiliaryForm : Form

@@ -9,7 +9,6 @@ using System.Reflection;
 using EntServiceAppLib;
 
 using Autodesk.AutoCAD.ApplicationServices;
-using Autodesk.AutoCAD.Windows;
 using Autodesk.AutoCAD.DatabaseServices;
 using BraveLix;
 
@@ -160,6 +159,32 @@ namespace BraveLix
         private EntServiceAppLib.BasicServiceControl m_oBasicServiceControl;
         private SynchronizationContext m_mainContext;
         private OnOnlineChangedDelegate m_onlineChangedDelegate;
+
+        /// <summary>
+        /// Must be created on the main thread: its synchronization context is kept, and online
+        /// changes are posted to it.
+        /// </summary>
+        public EnterpriseServiceClient(string appDir, OnOnlineChangedDelegate onlineChangedDelegate, string ssoCode)
+        {
+            m_onlineChangedDelegate = onlineChangedDelegate;
+            m_mainContext = SynchronizationContext.Current;
+            CodeString = ssoCode;
+
+            m_oBasicServiceControl = new EntServiceAppLib.BasicServiceControl();
+            m_oBasicServiceControl.OnlineChanged += new OnlineChangedEventHandler(OnOnlineChanged);
+            m_oBasicServiceControl.Connect(new EnterpriseServiceOwner(appDir, CodeString));
+        }
+
+        public void Dispose()
+        {
+            if (m_oBasicServiceControl != null)
+            {
+                m_oBasicServiceControl.OnlineChanged -= new OnlineChangedEventHandler(OnOnlineChanged);
+                m_oBasicServiceControl.Disconnect();
+                m_oBasicServiceControl = null;
+            }
+            m_onlineChangedDelegate = null;
+        }
 
         /// <summary>
         /// Service events may come in on another thread; the change is posted so the delegate runs

@@ -11,11 +11,9 @@ using Autodesk.AutoCAD.ApplicationServices;
 
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.EditorInput;
-using Autodesk.AutoCAD.Geometry;
 
 using System.Threading;
 
-using Autodesk.AutoCAD.Windows;
 
 namespace BraveLix
 {

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Collections;
 using System.Runtime.InteropServices;
 
-using Autodesk.AutoCAD.Geometry;
 
 namespace BraveLix
 {

@@ -3,12 +3,14 @@ using System.Collections.Generic;
 using System.Data;
 using System.Text;
 using System.IO;
+using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Resources;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.ApplicationServices;
 using Exception = System.Exception;
 
 namespace BraveLix
@@ -242,6 +244,34 @@ namespace BraveLix
             }
 
             CommandMethodImpl(string.Empty);
+        }
+
+        /// <summary>
+        /// Starts MAGNET Tools from its root folder and keeps the process while it runs, so that
+        /// CanExecute stays false until it exits. The active drawing becomes the working document.
+        /// </summary>
+        private void RunSelvatroTools(object parameter)
+        {
+            ProcessStartInfo startInfo = new ProcessStartInfo(MagnetToolsExecutablePath);
+            startInfo.WorkingDirectory = PluginExtension.Instance.ApplicationDirectory;
+
+            Process process = Process.Start(startInfo);
+            process.EnableRaisingEvents = true;
+            process.Exited += new EventHandler(OnSelvatroToolsExited);
+            m_TTProcess.Process = process;
+
+            Document document = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
+            m_AcadDocument = (Autodesk.AutoCAD.Interop.AcadDocument)document.AcadDocument;
+            m_AcadDocument.EndSave += new Autodesk.AutoCAD.Interop._DAcadDocumentEvents_EndSaveEventHandler(OnAcadDocument_EndSave);
+            m_DocumentName = document.Name;
+
+            RaiseCanExecuteChanged();
+        }
+
+        private void OnSelvatroToolsExited(object sender, EventArgs e)
+        {
+            m_TTProcess.Process = null;
+            RaiseCanExecuteChanged();
         }
 
         private string MagnetToolsExecutablePath
@@ -648,7 +678,7 @@ namespace BraveLix
             long hWndForm = (int)m_form.Handle.ToInt64();
 
             //  Set app hWnd
-            Extension.HWND = hWndForm;
+            Extension.set_HWND(hWndForm);
 
             //  Call Enterprice method
             object qei_method_result = null;

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
-using Autodesk.AutoCAD.Internal;
 
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 

@@ -37,6 +37,28 @@ namespace BraveLix
             m_Session = null;
         }
 
+        private void SubscribeForEvents()
+        {
+            if (m_Session != null)
+            {
+                m_Session.OnSessionStatus += new TToolsCOMLib.OnSessionStatusEventHandler(SelvatroSession_OnSessionStatus);
+                m_Session.OnSessionStarted += new TToolsCOMLib.OnSessionStartedEventHandler(SelvatroSession_OnSessionStarted);
+                m_Session.OnSessionProgress += new TToolsCOMLib.OnSessionProgressEventHandler(SelvatroSession_OnSessionProgress);
+                m_Session.OnSessionFinished += new TToolsCOMLib.OnSessionFinishedEventHandler(SelvatroSession_OnSessionFinished);
+            }
+        }
+
+        private void UnSubscribeForEvents()
+        {
+            if (m_Session != null)
+            {
+                m_Session.OnSessionStatus -= new TToolsCOMLib.OnSessionStatusEventHandler(SelvatroSession_OnSessionStatus);
+                m_Session.OnSessionStarted -= new TToolsCOMLib.OnSessionStartedEventHandler(SelvatroSession_OnSessionStarted);
+                m_Session.OnSessionProgress -= new TToolsCOMLib.OnSessionProgressEventHandler(SelvatroSession_OnSessionProgress);
+                m_Session.OnSessionFinished -= new TToolsCOMLib.OnSessionFinishedEventHandler(SelvatroSession_OnSessionFinished);
+            }
+        }
+
         //event handlers
         private void SelvatroSession_OnSessionStatus(string status)
         {

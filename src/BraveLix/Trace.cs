@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Diagnostics;
 
-using ACWindows = Autodesk.AutoCAD.Windows;
 using Autodesk.AutoCAD.ApplicationServices;
 
 namespace BraveLix
