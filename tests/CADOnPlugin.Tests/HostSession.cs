@@ -43,6 +43,14 @@ namespace CADOnPlugin.Tests
             get { return m_output.ToString(); }
         }
 
+        /// <summary>Runs a typed command and returns what it printed, before its posted work runs.</summary>
+        public string Execute(string line)
+        {
+            int start = m_output.GetStringBuilder().Length;
+            Host.Execute(line);
+            return Output.Substring(start);
+        }
+
         /// <summary>Runs a typed command, then lets the work it posted run.</summary>
         public void Run(string line)
         {
@@ -57,6 +65,13 @@ namespace CADOnPlugin.Tests
                 Application.DoEvents();
                 Thread.Sleep(5);
             }
+        }
+
+        /// <summary>The ribbon as the host's RIBBON command prints it.</summary>
+        public string Ribbon()
+        {
+            Pump();
+            return Execute("RIBBON");
         }
 
         public void WaitFor(Func<bool> condition)

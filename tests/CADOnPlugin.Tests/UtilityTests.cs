@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Application = Autodesk.AutoCAD.ApplicationServices.Application;
+using BraveLix;
+using Xunit;
+
+namespace CADOnPlugin.Tests
+{
+    public class UtilityTests
+    {
+        [Fact]
+        public void PluginFolderJoinsTrustedPathsOnce()
+        {
+            using (HostSession session = new HostSession())
+            {
+                string folder = Path.GetDirectoryName(typeof(PluginExtension).Assembly.Location);
+                Assert.Equal(string.Empty, Application.GetSystemVariable("TRUSTEDPATHS"));
+
+                HostSession.Extension.AddAssemblyPathToTrusted();
+                HostSession.Extension.AddAssemblyPathToTrusted();
+                Assert.Equal(folder + ";", Application.GetSystemVariable("TRUSTEDPATHS"));
+
+                Application.SetSystemVariable("TRUSTEDPATHS", "/opt/other");
+                HostSession.Extension.AddAssemblyPathToTrusted();
+                Assert.Equal("/opt/other;" + folder + ";", Application.GetSystemVariable("TRUSTEDPATHS"));
+            }
+        }
+
+        [Fact]
+        public void RegistryDateReadsBackAsWritten()
+        {
+            DateTime written = new DateTime(2016, 7, 22, 13, 45, 10, 123);
+            RegistryOperations.WriteDateTimeToRegistry(written, "CADOnTestDate");
+
+            DateTime read;
+            Assert.True(RegistryOperations.ReadDateTimeFromRegistry("CADOnTestDate", out read));
+            Assert.Equal(written, read);
+        }
+
+        /// <summary>A group with two objects and an icon, as Civil 3D would list them.</summary>
+        class TestGroup : ObjectsForSelection
+        {
+            public TestGroup() : base("Points", new Guid("{11111111-2222-3333-4444-555555555555}"))
+            {
+                Icon = new System.Drawing.Bitmap(16, 16);
+                AddObject(new ObjectForSelection(7, ID, "P7"));
+                AddObject(new ObjectForSelection(8, ID, "P8"));
+            }
+        }
+
+        static string[] CloseAndReadExclusions(Action<TreeNode> uncheck, Action show)
+        {
+            Directory.CreateDirectory("d:");
+            File.Delete("d:/2.txt");
+            HostSession.CloseWhenShown<ObjectsSelectionForm>(form => uncheck(form.Controls.OfType<TreeView>().Single().Nodes[0]));
+            show();
+            return File.ReadAllLines("d:/2.txt");
+        }
+
+        [Fact]
+        public void ObjectSelectionOpensWithTheGroupsAndWritesItsExclusions()
+        {
+            using (HostSession session = new HostSession())
+            {
+                string[] groups = null;
+                // State images: 0 checked, 1 unchecked, 2 both. With no Civil 3D here the groups have no objects.
+                string[] excluded = CloseAndReadExclusions(root =>
+                {
+                    groups = root.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+                    root.StateImageIndex = 2;
+                    root.Nodes[0].StateImageIndex = 1;
+                }, ObjectsSelection.Select);
+
+                Assert.Equal(new[] { "Aecc Points" }, groups);
+                Assert.Empty(excluded);
+            }
+        }
+
+        [Fact]
+        public void ExclusionsNameAWholeUncheckedGroupOrTheUncheckedObjectsOfAMixedOne()
+        {
+            Action show = () =>
+            {
+                ObjectsSelectionForm form = new ObjectsSelectionForm();
+                form.AddObjectsForSelection(new TestGroup());
+                form.ShowDialog();
+            };
+            Assert.Empty(CloseAndReadExclusions(root => { }, show));
+            Assert.Equal(new[] { "11111111-2222-3333-4444-555555555555" },
+                         CloseAndReadExclusions(root => { root.StateImageIndex = 1; root.Nodes[0].StateImageIndex = 1; }, show));
+            Assert.Equal(new[] { "11111111-2222-3333-4444-555555555555;8" },
+                         CloseAndReadExclusions(root => { root.StateImageIndex = 2; root.Nodes[0].StateImageIndex = 2; root.Nodes[0].Nodes[1].StateImageIndex = 1; }, show));
+        }
+
+        [Fact]
+        public void TrashDeletesQueuedFilesAtUnloadAndSkipsMissingOnes()
+        {
+            string list = Path.Combine(HostSession.UserProfile, "CADOnTrash.txt");
+            using (HostSession session = new HostSession())
+            {
+                string key = File.ReadAllLines(list).Last();
+                Assert.True(File.Exists(key));
+
+                File.AppendAllText(list, Path.Combine(Path.GetTempPath(), "cadon-gone.tmp") + Environment.NewLine);
+                string kept = Path.GetTempFileName();
+                File.AppendAllText(list, kept + Environment.NewLine);
+
+                session.Stop();
+                Assert.False(File.Exists(key));
+                Assert.False(File.Exists(kept));
+                Assert.False(File.Exists(list));
+            }
+        }
+    }
+}
