@@ -44,6 +44,9 @@ namespace AcadHost
 
         private static void OnIdleQuit(object sender, EventArgs e)
         {
+            // A modal dialog that is still open is pending work too.
+            if (Application.OpenForms.Cast<Form>().Any(form => form.Modal))
+                return;
             Application.Idle -= OnIdleQuit;
             Host.Stop();
             Application.ExitThread();
