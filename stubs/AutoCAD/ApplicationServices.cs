@@ -50,7 +50,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             Name = name;
             Database = new Database();
             Editor = new Editor();
-            AcadDocument = new Autodesk.AutoCAD.Interop.AcadDocumentClass(this);
+            AcadDocument = new Autodesk.AutoCAD.Interop.AcadDocumentClass();
         }
 
         public string Name { get; private set; }

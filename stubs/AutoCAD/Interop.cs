@@ -9,7 +9,6 @@ namespace Autodesk.AutoCAD.Interop
 
     public interface AcadDocument
     {
-        string FullName { get; }
         event _DAcadDocumentEvents_EndSaveEventHandler EndSave;
     }
 
@@ -20,18 +19,6 @@ namespace Autodesk.AutoCAD.Interop
 
     internal class AcadDocumentClass : AcadDocument
     {
-        private readonly Autodesk.AutoCAD.ApplicationServices.Document m_document;
-
-        public AcadDocumentClass(Autodesk.AutoCAD.ApplicationServices.Document document)
-        {
-            m_document = document;
-        }
-
-        public string FullName
-        {
-            get { return m_document.Name; }
-        }
-
         public event _DAcadDocumentEvents_EndSaveEventHandler EndSave;
 
         internal void RaiseEndSave(string fileName)

@@ -7,12 +7,7 @@ namespace EntServiceAppLib
 {
     public interface IEntServiceOwner
     {
-        Guid ApplicationId { get; }
-        string ConnectionId { get; }
-        string Name { get; }
         string EndPoint { get; }
-        string EndPointDesc { get; }
-        string SiteLinkEndPointDesc { get; }
     }
 
     public interface IEndPointProvider
@@ -28,7 +23,6 @@ namespace EntServiceAppLib
     /// <summary>The application side of a request: it hands the current project over into a folder.</summary>
     public interface IEntServiceAppCaller
     {
-        void ImportFilesFromDirectoryAsync(string val, object pHandler);
         bool IsProjectAvailable();
         void RequestCurrentProjectAsync(string val, object pHandler);
     }

@@ -23,11 +23,6 @@ namespace System.Windows.Threading
             get { return s_current ?? (s_current = new Dispatcher()); }
         }
 
-        public Thread Thread
-        {
-            get { return m_thread; }
-        }
-
         /// <summary>
         /// Runs at once on the dispatcher's thread; from another thread it is sent through the
         /// synchronization context that thread had when the dispatcher was made.
@@ -70,11 +65,6 @@ namespace System.Windows.Threading
         public override void Post(SendOrPostCallback d, object state)
         {
             m_dispatcher.BeginInvoke(d, state);
-        }
-
-        public override SynchronizationContext CreateCopy()
-        {
-            return new DispatcherSynchronizationContext(m_dispatcher);
         }
     }
 }

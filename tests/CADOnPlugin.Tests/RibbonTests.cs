@@ -21,14 +21,17 @@ namespace CADOnPlugin.Tests
                 Assert.Contains("button SELVATRO_ENTERPRISE_UPLOAD enabled=False", ribbon);
                 Assert.Contains("split enabled=False", ribbon);
 
-                // CanExecuteChanged refreshes the ribbon: a split button is enabled while any of its buttons is.
+                // The service's own online change refreshes the ribbon.
+                HostSession.Extension.EnterpriseServiceClient.BasicServiceControl.ShowLogonDialog(0);
+                Assert.Contains("button SELVATRO_ENTERPRISE_LOGON enabled=True checked=True", session.Ribbon());
+
+                // So does CanExecuteChanged: a split button is enabled while any of its buttons is.
                 HostSession.Extension.EnterpriseServiceClient.BasicServiceControl.SetModuleAvailable(true);
-                session.Run("SELVATRO_ENTERPRISE_LOGON");
-                Assert.Contains("button SELVATRO_ENTERPRISE_UPLOAD enabled=True", session.Ribbon());
                 HostSession.Extension.GetPluginCommand(typeof(ExportFileCommand)).RaiseCanExecuteChanged();
                 ribbon = session.Ribbon();
                 Assert.Contains("split enabled=True", ribbon);
                 Assert.Contains("button SELVATRO_EXPORT_TO_MJF enabled=True", ribbon);
+                Assert.Contains("button SELVATRO_ENTERPRISE_UPLOAD enabled=True", ribbon);
 
                 // A drawing change refreshes it as well.
                 HostSession.Extension.EnterpriseServiceClient.BasicServiceControl.SetModuleAvailable(false);
