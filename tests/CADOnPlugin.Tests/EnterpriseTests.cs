@@ -16,6 +16,15 @@ namespace CADOnPlugin.Tests
             HostSession.Extension.EnterpriseServiceClient.BasicServiceControl.SetModuleAvailable(true);
         }
 
+        /// <summary>The file the service reported, checked to lie in a new folder of its storage.</summary>
+        static string UploadedFile(HostSession session)
+        {
+            string uploaded = Regex.Match(session.Output, "Uploaded (.*)").Groups[1].Value.TrimEnd('\r');
+            string storage = HostSession.Extension.EnterpriseServiceClient.BasicServiceControl.StorageFolder;
+            Assert.Equal(storage, Path.GetDirectoryName(Path.GetDirectoryName(uploaded)));
+            return uploaded;
+        }
+
         [Fact]
         public void LogonSignsInAndChecksTheLogonButton()
         {
@@ -38,11 +47,16 @@ namespace CADOnPlugin.Tests
             using (HostSession session = new HostSession())
             {
                 SignInWithSubscription(session);
-                foreach (string command in new[] { "OPTIONS", "CHAT", "PROJECT_MANAGER", "UPLOAD", "DOWNLOAD" })
+                string[,] methods =
                 {
-                    string output = session.Execute("SELVATRO_ENTERPRISE_" + command);
-                    string method = command == "CHAT" ? "ShowCreateChatDialog" : "Show" + command.Replace("PROJECT_MANAGER", "ProjectManager").Substring(0, 1) + command.Replace("PROJECT_MANAGER", "ProjectManager").Substring(1).ToLower() + "Dialog";
-                    Assert.Matches(new Regex(method + @" [1-9]\d*", RegexOptions.IgnoreCase), output);
+                    { "OPTIONS", "ShowOptionsDialog" }, { "CHAT", "ShowCreateChatDialog" },
+                    { "PROJECT_MANAGER", "ShowProjectManagerDialog" }, { "UPLOAD", "ShowUploadDialog" },
+                    { "DOWNLOAD", "ShowDownloadDialog" }
+                };
+                for (int i = 0; i < methods.GetLength(0); i++)
+                {
+                    string output = session.Execute("SELVATRO_ENTERPRISE_" + methods[i, 0]);
+                    Assert.Matches(new Regex(methods[i, 1] + @" [1-9]\d*", RegexOptions.IgnoreCase), output);
                 }
                 Assert.Empty(System.Windows.Forms.Application.OpenForms.OfType<EnterpriseAuxiliaryForm>());
                 Assert.DoesNotContain("Exception", session.Output);
@@ -62,10 +76,7 @@ namespace CADOnPlugin.Tests
                 string exported = Regex.Match(output, @"mode=,1,(.*),\{C7631B61-D10F-4C19-BFA3-C7CCA0FFB497\}").Groups[1].Value;
                 Assert.EndsWith("\\Drawing1.mjfzip", exported);
                 Assert.True(File.Exists(exported));
-                string storage = HostSession.Extension.EnterpriseServiceClient.BasicServiceControl.StorageFolder;
-                string uploaded = Regex.Match(output, "Uploaded (.*)").Groups[1].Value.TrimEnd('\r');
-                Assert.Equal(storage, Path.GetDirectoryName(Path.GetDirectoryName(uploaded)));
-                Assert.Equal("Drawing1.mjfzip", Path.GetFileName(uploaded));
+                Assert.Equal("Drawing1.mjfzip", Path.GetFileName(UploadedFile(session)));
                 Assert.True(output.IndexOf("Uploaded") < output.IndexOf("CloseProject"), output);
                 Assert.DoesNotContain("Exception", output);
             }
@@ -80,9 +91,7 @@ namespace CADOnPlugin.Tests
                 session.Run("SELVATRO_EXPORT_TO_ENTERPRISE_CURRENT_DRAWING");
                 session.WaitFor(() => session.Output.Contains("Uploaded"));
 
-                string uploaded = Regex.Match(session.Output, "Uploaded (.*)").Groups[1].Value.TrimEnd('\r');
-                string storage = HostSession.Extension.EnterpriseServiceClient.BasicServiceControl.StorageFolder;
-                Assert.Equal(storage, Path.GetDirectoryName(Path.GetDirectoryName(uploaded)));
+                string uploaded = UploadedFile(session);
                 Assert.Equal("Drawing1.dwg", Path.GetFileName(uploaded));
                 Assert.StartsWith("AC1024", File.ReadAllText(uploaded));
             }

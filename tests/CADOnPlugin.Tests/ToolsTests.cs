@@ -65,7 +65,7 @@ namespace CADOnPlugin.Tests
                 session.Run("INSUNITS 2");
                 string feet = session.Execute("SELVATRO_EXPORT");
                 Assert.Contains(", AcadUSFeet, " + Path.Combine(configurations, "AcadUSFeet") + ".ttcfg", feet);
-                session.WaitFor(() => session.Output.Contains("Command " + ExportToFileId + " mode=\n") || session.Output.Contains("Command " + ExportToFileId + " mode=" + Environment.NewLine));
+                session.WaitFor(() => session.Output.Contains("Command " + ExportToFileId + " mode=" + Environment.NewLine));
                 Assert.DoesNotContain("Exception", session.Output);
             }
         }
