@@ -318,6 +318,7 @@ namespace BraveLix
             {
                 context = new CommandContext(this, Dispatcher.CurrentDispatcher);
                 context.DocumentPath = document.Name;
+                ((Autodesk.AutoCAD.Interop.AcadDocument)document.AcadDocument).EndSave += new Autodesk.AutoCAD.Interop._DAcadDocumentEvents_EndSaveEventHandler(context.OnDocumentEndSave);
                 m_Contexts.Add(context);
             }
             return context;

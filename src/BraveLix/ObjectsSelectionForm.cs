@@ -160,8 +160,7 @@ namespace BraveLix
                 TreeNode root = nodes.Add(Guid.Empty.ToString(), "All Objects");
                 {
                     System.Drawing.Bitmap bitmap = (System.Drawing.Bitmap)resources.GetObject("AllObjects");
-                    // The root takes image 0, which is the first group's icon; the loaded
-                    // AllObjects bitmap is never added to the list.
+                    m_treeView.ImageList.Images.Add(bitmap);
                     root.ImageIndex = 0;
                 }
                 

@@ -1094,11 +1094,9 @@ namespace BraveLix
                 Trace.Message(string.Format(PluginExtension.Instance.ResourceManager.GetString("TraceMessageCreatingMagnetToolsProject"),
                                             name, path));
 
-                // Here the names passed to Trash are derived from tmp_path, not from the .mjt
-                // path.
-                Trash.MoveFileToTrash(tmp_path);
-                Trash.MoveFileToTrash(FileUtils.MakeOptionsFileName(tmp_path));
-                Trash.MoveFileToTrash(FileUtils.MakeSettingsFileName(tmp_path));
+                Trash.MoveFileToTrash(name_path);
+                Trash.MoveFileToTrash(FileUtils.MakeOptionsFileName(name_path));
+                Trash.MoveFileToTrash(FileUtils.MakeSettingsFileName(name_path));
 
                 // The import project is created with empty configuration name and file arguments,
                 // unlike the export commands.

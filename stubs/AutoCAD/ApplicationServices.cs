@@ -53,7 +53,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             AcadDocument = new Autodesk.AutoCAD.Interop.AcadDocumentClass();
         }
 
-        public string Name { get; private set; }
+        public string Name { get; internal set; }
 
         public Database Database { get; private set; }
 

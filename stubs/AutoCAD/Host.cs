@@ -73,7 +73,8 @@ namespace AcadHost
                         return;
                     case "SAVEAS":
                         document.Database.SaveAs(argument, DwgVersion.AC1024);
-                        ((Autodesk.AutoCAD.Interop.AcadDocumentClass)document.AcadDocument).RaiseEndSave(argument);
+                        document.Name = Path.GetFullPath(argument);
+                        ((Autodesk.AutoCAD.Interop.AcadDocumentClass)document.AcadDocument).RaiseEndSave(document.Name);
                         return;
                     case "OPEN":
                         Application.DocumentManager.Activate(Application.DocumentManager.Open(argument));

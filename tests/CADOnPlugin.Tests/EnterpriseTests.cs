@@ -69,14 +69,15 @@ namespace CADOnPlugin.Tests
             using (HostSession session = new HostSession())
             {
                 SignInWithSubscription(session);
+                session.Run("SAVEAS " + Path.Combine(Path.GetTempPath(), "Saved.dwg"));
                 session.Run("SELVATRO_EXPORT_TO_ENTERPRISE_MJF");
                 session.WaitFor(() => session.Output.Contains("SC command result"));
 
                 string output = session.Output;
                 string exported = Regex.Match(output, @"mode=,1,(.*),\{C7631B61-D10F-4C19-BFA3-C7CCA0FFB497\}").Groups[1].Value;
-                Assert.EndsWith("\\Drawing1.mjfzip", exported);
+                Assert.EndsWith("\\Saved.mjfzip", exported);
                 Assert.True(File.Exists(exported));
-                Assert.Equal("Drawing1.mjfzip", Path.GetFileName(UploadedFile(session)));
+                Assert.Equal("Saved.mjfzip", Path.GetFileName(UploadedFile(session)));
                 Assert.True(output.IndexOf("Uploaded") < output.IndexOf("CloseProject"), output);
                 Assert.DoesNotContain("Exception", output);
             }

@@ -66,6 +66,13 @@ namespace CADOnPlugin.Tests
                 session.Execute("OPEN " + first);
                 Assert.Same(firstContext, extension.CurrentContext);
                 session.WaitFor(() => !firstContext.HasCommandInAction());
+
+                string saved = Path.Combine(Path.GetTempPath(), "renamed.dwg");
+                session.Execute("SAVEAS " + saved);
+                Assert.Equal(saved, firstContext.DocumentPath);
+                session.Execute("OPEN " + second);
+                session.Execute("OPEN " + saved);
+                Assert.Same(firstContext, extension.CurrentContext);
             }
         }
 

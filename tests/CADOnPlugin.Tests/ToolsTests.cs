@@ -37,7 +37,7 @@ namespace CADOnPlugin.Tests
                 Assert.DoesNotContain("Exception", output);
 
                 string[] trash = File.ReadAllLines(Path.Combine(HostSession.UserProfile, "CADOnTrash.txt"));
-                Assert.Contains(Path.Combine(tempFolder, name + ".tmp"), trash);
+                Assert.Contains(Path.Combine(tempFolder, name + ".mjt"), trash);
                 Assert.Contains(tempFolder + "\\" + name + ".options.jff", trash);
                 Assert.Contains(tempFolder + "\\" + name + ".settings.jff", trash);
             }

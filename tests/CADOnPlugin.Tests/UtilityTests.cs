@@ -87,7 +87,9 @@ namespace CADOnPlugin.Tests
                 form.AddObjectsForSelection(new TestGroup());
                 form.ShowDialog();
             };
-            Assert.Empty(CloseAndReadExclusions(root => { }, show));
+            int rootImage = -1, groupImage = -1;
+            Assert.Empty(CloseAndReadExclusions(root => { rootImage = root.ImageIndex; groupImage = root.Nodes[0].ImageIndex; }, show));
+            Assert.NotEqual(rootImage, groupImage);
             Assert.Equal(new[] { "11111111-2222-3333-4444-555555555555" },
                          CloseAndReadExclusions(root => { root.StateImageIndex = 1; root.Nodes[0].StateImageIndex = 1; }, show));
             Assert.Equal(new[] { "11111111-2222-3333-4444-555555555555;8" },
