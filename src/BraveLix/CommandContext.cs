@@ -327,7 +327,7 @@ namespace BraveLix
             TToolsCOMLib.SelvatroCommand cmd = (TToolsCOMLib.SelvatroCommand)app_cmds[command_id];
             if (cmd != null)
             {
-                string command_parameters = string.Empty;
+                string command_parameters = cmd_param;
                 return cmd.get_CanExecute(command_parameters);
             }
             return false;

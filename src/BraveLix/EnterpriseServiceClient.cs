@@ -41,6 +41,7 @@ namespace BraveLix
             m_form.Activated += new EventHandler(OnAuxiliaryFormActivated);
 
             m_form.ShowDialog();
+            m_form.Dispose();
 
         }
 
@@ -59,6 +60,7 @@ namespace BraveLix
             m_form.Activated += new EventHandler(OnAuxiliaryFormActivated);
 
             m_form.ShowDialog();
+            m_form.Dispose();
 
         }
 
@@ -77,6 +79,7 @@ namespace BraveLix
             m_form.Activated += new EventHandler(OnAuxiliaryFormActivated);
 
             m_form.ShowDialog();
+            m_form.Dispose();
 
         }
 

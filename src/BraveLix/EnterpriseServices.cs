@@ -60,10 +60,11 @@ namespace BraveLix
                 {
                     string configFileName = System.IO.Path.Combine(m_appDir, @"tpsdata\enterprise\EnterpriseRPC.xml");
                     XmlSerializer xs = new XmlSerializer(typeof(_ConfigFile));
-                    System.IO.StreamReader file = new StreamReader(configFileName);
-                    _ConfigFile tmpConfig = (_ConfigFile)xs.Deserialize(file);
-                    file.Close();
-                    return tmpConfig.MESDK.RootURL;
+                    using (System.IO.StreamReader file = new StreamReader(configFileName))
+                    {
+                        _ConfigFile tmpConfig = (_ConfigFile)xs.Deserialize(file);
+                        return tmpConfig.MESDK.RootURL;
+                    }
                 }
                 catch (System.Exception ex)
                 {
@@ -241,6 +242,11 @@ namespace BraveLix
             }
             catch (System.Exception ex)
             {
+                // A failed save still releases the service, and the next request saves again.
+                Trace.Message(ex);
+                m_pHandler.SetReady();
+                m_pHandler = null;
+                FilePath = String.Empty;
             }
         }
 

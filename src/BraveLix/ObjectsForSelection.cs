@@ -180,9 +180,7 @@ namespace BraveLix
 
                 if (surfaces != null)
                 {
-                    // Every entry is cast to a TIN surface, so any other kind of surface throws
-                    // and ends the listing at that point.
-                    foreach (Autodesk.AECC.Interop.Land.AeccTinSurface p in surfaces)
+                    foreach (Autodesk.AECC.Interop.Land.AeccSurface p in surfaces)
                     {
                         AddObject(new ObjectForSelection(p.ObjectID, ID, p.Name));
                     }

@@ -28,6 +28,7 @@ namespace BraveLix
             form.AddObjectsForSelection(new SurfacesSelection());
 
             form.ShowDialog();
+            form.Dispose();
         }
     }
 
@@ -174,7 +175,8 @@ namespace BraveLix
 
                     node2.StateImageIndex = m_checkedIndex;
 
-                    m_treeView.ImageList.Images.Add(ofs.Icon);
+                    if (ofs.Icon != null)
+                        m_treeView.ImageList.Images.Add(ofs.Icon);
                     node2.ImageIndex = m_treeView.ImageList.Images.Count - 1;
 
                     node2.Tag = new ObjectForSelection(0, ofs.ID, ofs.Name);
@@ -191,18 +193,24 @@ namespace BraveLix
 
                 m_treeView.ExpandAll();
             }
-            catch
+            catch (Exception ex)
             {
+                Trace.Message(ex);
             }
         }
 
         /// <summary>
         /// Writes only what is excluded: a whole unchecked group as its Guid, and in a mixed group
-        /// each unchecked object as "groupGuid;handle". A fully checked root writes nothing.
+        /// each unchecked object as "groupGuid;handle". A fully checked root writes nothing. Only OK
+        /// writes, and it replaces what an earlier run wrote.
         /// </summary>
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
-            System.IO.StreamWriter sw = new System.IO.StreamWriter("d:\\2.txt", true);
+            base.OnClosing(e);
+            if (e.Cancel || DialogResult != DialogResult.OK)
+                return;
+
+            System.IO.StreamWriter sw = new System.IO.StreamWriter("d:\\2.txt", false);
             
             TreeNode root = m_treeView.Nodes[0];
 

@@ -28,8 +28,8 @@ namespace BraveLix
             }
             catch (Exception e)
             {
-                // After a failed Start, IsStarted stays false, and SetPercent and SetText need
-                // Dialog set, so call them only after a successful Start.
+                // After a failed Start, IsStarted stays false, and SetPercent and SetText do
+                // nothing until a successful Start.
                 Trace.Message("--->" + e.Message);
             }
         }
@@ -46,15 +46,21 @@ namespace BraveLix
 
         public void SetPercent(int percent)
         {
+            if (!IsStarted)
+                return;
+
             Dialog.Progress(percent);
-            // Reaching the bar maximum closes and drops the dialog. Any later SetPercent needs a
-            // new Start.
+            // Reaching the bar maximum closes and drops the dialog. Any later SetPercent is
+            // ignored until a new Start.
             if (percent == Dialog.GetMaxValue())
                 End();
         }
 
         public void SetText(string text)
         {
+            if (!IsStarted)
+                return;
+
             Dialog.SetText(text);
         }
 

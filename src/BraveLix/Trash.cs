@@ -25,11 +25,12 @@ namespace BraveLix
 
         private void CheckTrash()
         {
+            StreamReader readfile = null;
             try
             {
                 // A missing trash file throws here and is only logged, so there is nothing to
                 // delete.
-                StreamReader readfile = File.OpenText(GetTrashFilePath());
+                readfile = File.OpenText(GetTrashFilePath());
 
                 while (true)
                 {
@@ -47,9 +48,12 @@ namespace BraveLix
                 readfile.Close();
 
                 File.Delete(GetTrashFilePath());
+                Files.Clear();
             }
             catch (Exception e)
             {
+                if (readfile != null)
+                    readfile.Close();
                 Trace.Message(e.Message);
             }
         }

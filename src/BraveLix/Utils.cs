@@ -25,9 +25,11 @@ namespace BraveLix
             try
             {
                 RegistryKey rk_base = Registry.CurrentUser;
-                RegistryKey rk = rk_base.CreateSubKey(@"Software\Selvatro\MAGNET CAD-On");
-                // Stored as a tick-count string, and the DateTimeKind is not kept.
-                rk.SetValue(name, dt.Ticks.ToString());
+                using (RegistryKey rk = rk_base.CreateSubKey(@"Software\Selvatro\MAGNET CAD-On"))
+                {
+                    // Stored as a tick-count string, and the DateTimeKind is not kept.
+                    rk.SetValue(name, dt.Ticks.ToString());
+                }
             }
             catch (Exception) { }
         }
@@ -39,10 +41,12 @@ namespace BraveLix
                 RegistryKey rk_base = Registry.CurrentUser;
                 // CreateSubKey also creates the key when reading. A missing value reads as null,
                 // which Convert.ToInt64 turns into 0, giving true with DateTime.MinValue.
-                RegistryKey rk = rk_base.CreateSubKey(@"Software\Selvatro\MAGNET CAD-On");
-                string read_value = (string)rk.GetValue(name);
-                dt = new DateTime(Convert.ToInt64(read_value));
-                return true;
+                using (RegistryKey rk = rk_base.CreateSubKey(@"Software\Selvatro\MAGNET CAD-On"))
+                {
+                    string read_value = (string)rk.GetValue(name);
+                    dt = new DateTime(Convert.ToInt64(read_value));
+                    return true;
+                }
             }
             catch (Exception)
             {

@@ -41,7 +41,7 @@ namespace Autodesk.AECC.Interop.Land
     {
     }
 
-    public interface AeccTinSurface
+    public interface AeccSurface
     {
         long ObjectID { get; }
         string Name { get; }

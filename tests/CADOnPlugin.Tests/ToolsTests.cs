@@ -102,6 +102,8 @@ namespace CADOnPlugin.Tests
                 Assert.Equal("Exporting", dialog().Text);
                 bar.OnSessionProgress(100);
                 Assert.Null(dialog());
+                bar.OnSessionStatus("Done");
+                bar.OnSessionProgress(100);
 
                 bar.OnSessionStarted(null);
                 Assert.NotNull(dialog());

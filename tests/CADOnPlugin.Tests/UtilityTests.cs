@@ -50,11 +50,16 @@ namespace CADOnPlugin.Tests
             }
         }
 
-        static string[] CloseAndReadExclusions(Action<TreeNode> uncheck, Action show)
+        /// <summary>Closes the dialog with the given button over the exclusions an earlier run left.</summary>
+        static string[] CloseAndReadExclusions(Action<TreeNode> uncheck, Action show, DialogResult button = DialogResult.OK)
         {
             Directory.CreateDirectory("d:");
-            File.Delete("d:/2.txt");
-            HostSession.CloseWhenShown<ObjectsSelectionForm>(form => uncheck(form.Controls.OfType<TreeView>().Single().Nodes[0]));
+            File.WriteAllText("d:/2.txt", "earlier" + Environment.NewLine);
+            HostSession.CloseWhenShown<ObjectsSelectionForm>(form =>
+            {
+                uncheck(form.Controls.OfType<TreeView>().Single().Nodes[0]);
+                form.DialogResult = button;
+            });
             show();
             return File.ReadAllLines("d:/2.txt");
         }
@@ -73,18 +78,20 @@ namespace CADOnPlugin.Tests
                     root.Nodes[0].StateImageIndex = 1;
                 }, ObjectsSelection.Select);
 
-                Assert.Equal(new[] { "Aecc Points" }, groups);
-                Assert.Empty(excluded);
+                Assert.Equal(new[] { "Aecc Points", "Corridors", "Surfaces" }, groups);
+                Assert.Equal(new[] { "9ec0f2a1-5f25-4662-9851-f5624f153daf" }, excluded);
             }
         }
 
         [Fact]
         public void ExclusionsNameAWholeUncheckedGroupOrTheUncheckedObjectsOfAMixedOne()
         {
+            bool closingRaised = false;
             Action show = () =>
             {
                 ObjectsSelectionForm form = new ObjectsSelectionForm();
                 form.AddObjectsForSelection(new TestGroup());
+                form.Closing += delegate { closingRaised = true; };
                 form.ShowDialog();
             };
             int rootImage = -1, groupImage = -1;
@@ -94,6 +101,8 @@ namespace CADOnPlugin.Tests
                          CloseAndReadExclusions(root => { root.StateImageIndex = 1; root.Nodes[0].StateImageIndex = 1; }, show));
             Assert.Equal(new[] { "11111111-2222-3333-4444-555555555555;8" },
                          CloseAndReadExclusions(root => { root.StateImageIndex = 2; root.Nodes[0].StateImageIndex = 2; root.Nodes[0].Nodes[1].StateImageIndex = 1; }, show));
+            Assert.True(closingRaised);
+            Assert.Equal(new[] { "earlier" }, CloseAndReadExclusions(root => root.StateImageIndex = 1, show, DialogResult.Cancel));
         }
 
         [Fact]
@@ -114,6 +123,9 @@ namespace CADOnPlugin.Tests
                 Assert.False(File.Exists(kept));
                 Assert.False(File.Exists(list));
             }
+            // The next load queues only its own key.
+            using (HostSession session = new HostSession())
+                Assert.Single(File.ReadAllLines(list));
         }
     }
 }
