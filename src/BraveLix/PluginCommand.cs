@@ -222,7 +222,7 @@ namespace BraveLix
         }
 
         [CommandMethod("MAGNET_TOOLS")]
-        public void CommandMethod1()
+        public void MagnetTools()
         {
             // In standalone mode a warning is shown, but the command is still dispatched
             // afterwards. Failing to load the resource string is ignored.
@@ -347,7 +347,7 @@ namespace BraveLix
         }
 
         [CommandMethod("SELVATRO_ENTERPRISE_CHAT")]
-        public static void CommandMethod1()
+        public static void SelvatroEnterpriseChat()
         {
             CommandMethodImpl(string.Empty);
         }
@@ -390,7 +390,7 @@ namespace BraveLix
         }
 
         [CommandMethod("SELVATRO_ENTERPRISE_LOGON")]
-        public static void CommandMethod1()
+        public static void SelvatroEnterpriseLogon()
         {
             CommandMethodImpl(string.Empty);
         }
@@ -426,7 +426,7 @@ namespace BraveLix
         }
 
         [CommandMethod("SELVATRO_ENTERPRISE_OPTIONS")]
-        public static void CommandMethod1()
+        public static void SelvatroEnterpriseOptions()
         {
             CommandMethodImpl(string.Empty);
         }
@@ -473,7 +473,7 @@ namespace BraveLix
         }
 
         [CommandMethod("SELVATRO_ENTERPRISE_PROJECT_MANAGER")]
-        public static void CommandMethod1()
+        public static void SelvatroEnterpriseProjectManager()
         {
             CommandMethodImpl(string.Empty);
         }
@@ -719,7 +719,7 @@ namespace BraveLix
         }
 
         [CommandMethod("SELVATRO_EXPORT_TO_ENTERPRISE_MJF")]
-        public static void CommandMethod1()
+        public static void SelvatroExportToEnterpriseMJF()
         {
             // The item order is fixed: the file extension first, then the format GUID used in the
             // export mode.
@@ -732,7 +732,7 @@ namespace BraveLix
         }
 
         [CommandMethod("SELVATRO_EXPORT_TO_ENTERPRISE_TP3")]
-        public static void CommandMethod2()
+        public static void SelvatroExportToEnterpriseTP3()
         {
             // The same layout as the MJF command: extension first, then format GUID.
             CommandMethodImpl(new List<string>()//config the format and uploadfileform 
@@ -777,7 +777,7 @@ namespace BraveLix
         }
 
         [CommandMethod("SELVATRO_ENTERPRISE_UPLOAD")]
-        public static void CommandMethod1()
+        public static void SelvatroEnterpriseUpload()
         {
             CommandMethodImpl(string.Empty);
         }
@@ -815,7 +815,7 @@ namespace BraveLix
         }
 
         [CommandMethod("SELVATRO_EXPORT_TO_ENTERPRISE_CURRENT_DRAWING")]
-        public static void CommandMethod1()
+        public static void SelvatroExportToEnterpriseCurrentDrawing()
         {
             CommandMethodImpl(string.Empty);
         }
@@ -854,7 +854,7 @@ namespace BraveLix
         }
 
         [CommandMethod("SELVATRO_ENTERPRISE_DOWNLOAD")]
-        public static void CommandMethod1()
+        public static void SelvatroEnterpriseDownload()
         {
             CommandMethodImpl(string.Empty);
         }
