@@ -925,7 +925,7 @@ namespace BraveLix
                 string format = Instance.ResourceManager.GetString("AssemblyBuildDate");
                 // The resource string is a composite format with slots {0} and {1} for these two
                 // values.
-                return string.Format(format, "2016-07-22", "243261");
+                return string.Format(format, BuildDateStamp.Stamp, BuildDateStamp.Revision);
             }
         }
         #endregion
