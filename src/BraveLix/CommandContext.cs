@@ -327,8 +327,7 @@ namespace BraveLix
             TToolsCOMLib.SelvatroCommand cmd = (TToolsCOMLib.SelvatroCommand)app_cmds[command_id];
             if (cmd != null)
             {
-                string command_parameters = cmd_param;
-                return cmd.get_CanExecute(command_parameters);
+                return cmd.get_CanExecute(cmd_param);
             }
             return false;
         }

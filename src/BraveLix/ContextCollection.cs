@@ -47,8 +47,7 @@ namespace BraveLix
             string path_up = path.ToUpper();
             foreach (CommandContext cc in Collection)
             {
-                string s = cc.DocumentPath;
-                string s_up = s.ToUpper();
+                string s_up = cc.DocumentPath.ToUpper();
                 if (s_up == path_up)
                     return true;
             }
@@ -61,8 +60,7 @@ namespace BraveLix
             string path_up = path.ToUpper();
             foreach (CommandContext cc in Collection)
             {
-                string s = cc.DocumentPath;
-                string s_up = s.ToUpper();
+                string s_up = cc.DocumentPath.ToUpper();
                 if (s_up == path_up)
                     return cc;
             }

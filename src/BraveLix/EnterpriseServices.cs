@@ -194,8 +194,7 @@ namespace BraveLix
                     {
                         if (m_document != null)
                         {
-                            string folder = val;
-                            string save_path = folder + "\\" + Path.GetFileName(m_document.Name);
+                            string save_path = val + "\\" + Path.GetFileName(m_document.Name);
                             // FilePath is set before the save so OnSaveComplete can match this
                             // save by file name. It is cleared there after SetReady.
                             FilePath = save_path;

@@ -582,7 +582,7 @@ namespace BraveLix
             Trace.Message(string.Format(PluginExtension.Instance.ResourceManager.GetString("TraceMessagePreparingDataForExport")));
 
             object create_project_result = null;
-            string create_project_mode = ("Silent");
+            string create_project_mode = "Silent";
 
             // Runs silently so that no dialog interrupts the chain.
             context.ExecuteSelvatroToolsCommand("{41DE9D62-D3E5-4df8-AEF6-139C4400E6C3}.0", create_project_mode, out create_project_result);
@@ -621,7 +621,7 @@ namespace BraveLix
             // GUID from the second list item. For example:
             // ",1,C:\Temp\tmp1A2.tmp\Site.mjfzip,{C7631B61-...}". UploadFileToEnterprise later
             // reads the same m_tmpFilePath, so this step must run first.
-            string mode = (",1," + m_tmpFilePath + "," + strNamePathAndFormat[1]);
+            string mode = ",1," + m_tmpFilePath + "," + strNamePathAndFormat[1];
 
             context.ExecuteSelvatroToolsCommand("{64F898BB-C459-4c6d-BCE3-0A650EA52099}.0", mode, out export_field_data_result);
 
@@ -930,7 +930,7 @@ namespace BraveLix
             Trace.Message(string.Format(PluginExtension.Instance.ResourceManager.GetString("TraceMessagePreparingDataForExport")));
 
             object create_project_result = null;
-            string create_project_mode = ("Silent");
+            string create_project_mode = "Silent";
 
             context.ExecuteSelvatroToolsCommand("{41DE9D62-D3E5-4df8-AEF6-139C4400E6C3}.0", create_project_mode, out create_project_result);
 
@@ -1125,7 +1125,7 @@ namespace BraveLix
         private void ImportSelvatroToolsProjectToDrawing(CommandContext context, object parameter, out PluginCommandResult result)
         {
             object create_drawing_result = null;
-            string create_drawing_mode = ("Silent");
+            string create_drawing_mode = "Silent";
 
             // Runs silently so that no dialog interrupts the chain.
             context.ExecuteSelvatroToolsCommand("{DC283591-F00D-432a-98EC-82BBBB1CE2E1}.0", create_drawing_mode, out create_drawing_result);
