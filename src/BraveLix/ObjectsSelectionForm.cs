@@ -171,23 +171,23 @@ namespace BraveLix
 
                 foreach (IObjectsForSelection ofs in m_ofs)
                 {
-                    TreeNode node2 = root.Nodes.Add(ofs.ID.ToString(), ofs.Name);
+                    TreeNode ofs_node = root.Nodes.Add(ofs.ID.ToString(), ofs.Name);
 
-                    node2.StateImageIndex = m_checkedIndex;
+                    ofs_node.StateImageIndex = m_checkedIndex;
 
                     if (ofs.Icon != null)
                         m_treeView.ImageList.Images.Add(ofs.Icon);
-                    node2.ImageIndex = m_treeView.ImageList.Images.Count - 1;
+                    ofs_node.ImageIndex = m_treeView.ImageList.Images.Count - 1;
 
-                    node2.Tag = new ObjectForSelection(0, ofs.ID, ofs.Name);
+                    ofs_node.Tag = new ObjectForSelection(0, ofs.ID, ofs.Name);
 
                     foreach (ObjectForSelection o in ofs)
                     {
-                        TreeNode node3 = node2.Nodes.Add(o.Handle.ToString(), o.Name);
-                        node3.StateImageIndex = m_checkedIndex;
+                        TreeNode o_node = ofs_node.Nodes.Add(o.Handle.ToString(), o.Name);
+                        o_node.StateImageIndex = m_checkedIndex;
                         // Objects reuse the icon just added for their group.
-                        node3.ImageIndex = m_treeView.ImageList.Images.Count - 1;
-                        node3.Tag = o;
+                        o_node.ImageIndex = m_treeView.ImageList.Images.Count - 1;
+                        o_node.Tag = o;
                     }
                 }
 
